@@ -254,9 +254,10 @@ namespace ARK_Cross_Ark_Chat
                 }
                 string timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 string line = $"[{timestamp}] {text}";
-                // No newline is added, so entries written one after another run together on one
-                // line.
-                await logStreamWriter.WriteAsync(line);
+                // Each entry is its own line, flushed at once so the file is readable while the
+                // program runs.
+                await logStreamWriter.WriteLineAsync(line);
+                await logStreamWriter.FlushAsync();
             }
             catch(Exception xcpt)
             {
@@ -304,8 +305,8 @@ namespace ARK_Cross_Ark_Chat
                     long id = -1;
                     string[] split = url.Split('/');
                     // The ID is read at index 5, so at least six parts are needed; a shorter URL
-                    // stops checking the remaining webhooks too.
-                    if(split.Length < 5) { return; }
+                    // is skipped and the remaining webhooks are still checked.
+                    if(split.Length < 6) { continue; }
                     id = long.Parse(split[5]);
                     if (id != -1)
                     {
@@ -744,15 +745,15 @@ namespace ARK_Cross_Ark_Chat
             editSettings.DiscordBotToken = Settings.Default.DiscordBotToken;
             editSettings.DiscordBotChannel = Settings.Default.DiscordBotChatChannelID;
             editSettings.AdminBotChannel = Settings.Default.DiscordBotAdminChannelID;
-            // Index 5 of the split is the webhook ID, as in SetExcludedIDs; a non-empty URL with
-            // fewer than six parts throws here.
+            // Index 5 of the split is the webhook ID, as in SetExcludedIDs; a URL with fewer than
+            // six parts shows no ID.
             string[] adminSplit = Settings.Default.DiscordAdminWebhook.Split('/');
-            if(editSettings.AdminWebhook != "" && adminSplit.Length != 0)
+            if(editSettings.AdminWebhook != "" && adminSplit.Length > 5)
             {
                 editSettings.adminWebhookId = adminSplit[5];
             }
             string[] chatSplit = Settings.Default.DiscordChatWebhook.Split('/');
-            if (editSettings.DiscordChatWebhook != "" && chatSplit.Length != 0)
+            if (editSettings.DiscordChatWebhook != "" && chatSplit.Length > 5)
             {
                 editSettings.botWebhookId = chatSplit[5];
             }
@@ -1074,7 +1075,7 @@ namespace ARK_Cross_Ark_Chat
                 CheckLastUpdatedLog(server);
             }
 
-            if (DiscordIntegrationEnabled())
+            if (DiscordBotEnabled())
             {
                 MakeSureDiscordBotIsOnline();
             }
@@ -1089,7 +1090,7 @@ namespace ARK_Cross_Ark_Chat
                 DialogResult result = MessageBox.Show("Update available." + Environment.NewLine + Environment.NewLine + "Download now?", "New Version Available", MessageBoxButtons.YesNo);
                 if(result == DialogResult.Yes)
                 {
-                    Process.Start("https://updates.example/cross-chat");
+                    Process.Start(Settings.Default.UpdateUrl);
                 }
             }
         }
@@ -1106,7 +1107,7 @@ namespace ARK_Cross_Ark_Chat
 
         private void InitializeDiscordClient()
         {
-            _client = new DiscordSocketClient();
+            _client = new DiscordSocketClient(new DiscordSocketConfig { GatewayHost = Settings.Default.DiscordGatewayHost });
             _client.MessageReceived += DiscordMessageReceived;
         }
 
@@ -1315,7 +1316,7 @@ namespace ARK_Cross_Ark_Chat
 
         private bool VersionsMatch()
         {
-            string url_main_version_number = "https://updates.example/cross-chat/Version";
+            string url_main_version_number = Settings.Default.UpdateUrl + "/Version";
             WebClient client = new WebClient();
             string this_version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 

@@ -1,0 +1,11 @@
+namespace ARK_Cross_Ark_Chat
+{
+    public enum MessageType
+    {
+        None,
+        Server,
+        Admin,
+        Tribe,
+        Player
+    }
+}
