@@ -118,7 +118,7 @@ namespace ARK_Cross_Ark_Chat.Tests
 
         // Answers the modal dialogs that a click opens: each open form other than Form1 is handed
         // to answer once.
-        protected static void AnswerDialogs(Action<Form> answer)
+        protected static System.Windows.Forms.Timer AnswerDialogs(Action<Form> answer)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (s, e) =>
@@ -131,6 +131,7 @@ namespace ARK_Cross_Ark_Chat.Tests
                 }
             };
             timer.Start();
+            return timer;
         }
 
         protected object Call(string name, params object[] args)
@@ -166,6 +167,8 @@ namespace ARK_Cross_Ark_Chat.Tests
 
         // A game log line: file stamp, counter, game stamp, then the text.
         protected static string Line(string text) => "[2026.12.14-10.00.00:000][123]2026.12.14_10.00.00: " + text;
+
+        protected void Tick() => Call("Heartbeat_Tick", null, EventArgs.Empty);
 
         // Adds a grid row and ends its edit, as a user ticking Enable does.
         protected void AddRow(string map, string dir, bool enable)

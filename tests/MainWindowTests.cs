@@ -37,6 +37,20 @@ namespace ARK_Cross_Ark_Chat.Tests
         }
 
         [Fact]
+        public void SameVersionOnTheUpdateServerLoadsSettingsWithoutPrompt()
+        {
+            Settings.Default.SavedServerTable = new System.Collections.Specialized.StringCollection { "TheIsland;/srv/island;false" };
+            Form prompt = null;
+            using (AnswerDialogs(d => { prompt = d; d.Close(); }))
+            {
+                Start();
+            }
+            Assert.Null(prompt);
+            Assert.Contains("Online version: 1.0.0.0", LogText);
+            Assert.Equal("/srv/island", Grid.Rows[0].Cells[1].Value);
+        }
+
+        [Fact]
         public void ClosingSavesWindowAndServersForTheNextStart()
         {
             string dir = MakeServer("TheIsland");
