@@ -26,7 +26,7 @@ namespace Discord.WebSocket
         private string _token;
         private long? _sequence;
         private bool _ready;
-        private UserStatus _status = UserStatus.Online;
+        private UserStatus? _status;
         private JObject _activity;
 
         public event Func<SocketMessage, Task> MessageReceived;
@@ -153,8 +153,12 @@ namespace Discord.WebSocket
             switch ((int)payload["op"])
             {
                 case 0 when (string)payload["t"] == "READY":
-                    lock (_lock) { _ready = true; }
-                    await SendPresenceAsync().ConfigureAwait(false);
+                    bool presenceSet;
+                    lock (_lock) { _ready = true; presenceSet = _status != null || _activity != null; }
+                    if (presenceSet)
+                    {
+                        await SendPresenceAsync().ConfigureAwait(false);
+                    }
                     break;
                 case 0 when (string)payload["t"] == "MESSAGE_CREATE":
                     SocketMessage message = ToMessage(d);
@@ -227,7 +231,8 @@ namespace Discord.WebSocket
                 {
                     return Task.CompletedTask;
                 }
-                string status = _status == UserStatus.DoNotDisturb ? "dnd" : _status == UserStatus.AFK ? "idle" : _status.ToString().ToLowerInvariant();
+                UserStatus current = _status ?? UserStatus.Online;
+                string status = current == UserStatus.DoNotDisturb ? "dnd" : current == UserStatus.AFK ? "idle" : current.ToString().ToLowerInvariant();
                 var activities = _activity == null ? new JArray() : new JArray(_activity);
                 presence = new JObject { ["status"] = status, ["since"] = null, ["afk"] = false, ["activities"] = activities };
                 socket = _socket;
