@@ -110,13 +110,9 @@ namespace ARK_Cross_Ark_Chat.Tests
         [Fact]
         public void BotChatChannelReachesEveryServerButNotOwnWebhookPosts()
         {
-            using (RconServer island = new RconServer(0, "pwTheIsland"), ragnarok = new RconServer(0, "pwRagnarok"))
+            ConcurrentQueue<string> received = new ConcurrentQueue<string>();
+            using (RconServer island = StartRcon("TheIsland", received), ragnarok = StartRcon("Ragnarok", received))
             {
-                ConcurrentQueue<string> received = new ConcurrentQueue<string>();
-                island.CommandReceived += c => received.Enqueue("TheIsland got " + c);
-                ragnarok.CommandReceived += c => received.Enqueue("Ragnarok got " + c);
-                island.Start();
-                ragnarok.Start();
                 // A malformed chat webhook must not stop the admin webhook's ID from being ignored.
                 Settings.Default.DiscordChatWebhook = "not a url";
                 Settings.Default.DiscordAdminWebhook = hook + "555/admin";
@@ -133,11 +129,9 @@ namespace ARK_Cross_Ark_Chat.Tests
         [Fact]
         public void AdminCommandsChangeTheWhitelistOrGoOverRcon()
         {
-            using (RconServer island = new RconServer(0, "pwTheIsland"))
+            ConcurrentQueue<string> received = new ConcurrentQueue<string>();
+            using (RconServer island = StartRcon("TheIsland", received))
             {
-                ConcurrentQueue<string> received = new ConcurrentQueue<string>();
-                island.CommandReceived += received.Enqueue;
-                island.Start();
                 Settings.Default.DiscordAdminWebhook = hook + "9/admin";
                 Settings.Default.DiscordAdmins = "Boss";
                 Settings.Default.DiscordAdminIDs = "42";
@@ -158,7 +152,7 @@ namespace ARK_Cross_Ark_Chat.Tests
                 Say("200", "42", "<@1> TheIsland ListPlayers");
                 Assert.True(Pump(() => Posts.Contains("9 Ran command:  ListPlayers")));
                 Pump();
-                Assert.Equal(new[] { " ListPlayers" }, received);
+                Assert.Equal(new[] { "TheIsland got  ListPlayers" }, received);
             }
         }
     }

@@ -168,6 +168,15 @@ namespace ARK_Cross_Ark_Chat.Tests
         // A game log line: file stamp, counter, game stamp, then the text.
         protected static string Line(string text) => "[2026.12.14-10.00.00:000][123]2026.12.14_10.00.00: " + text;
 
+        // Starts a game-server stand-in on a free port; each command it runs is queued as "Map got command".
+        protected static ArkServer.RconServer StartRcon(string map, ConcurrentQueue<string> received)
+        {
+            ArkServer.RconServer server = new ArkServer.RconServer(0, "pw" + map);
+            server.CommandReceived += c => received.Enqueue(map + " got " + c);
+            server.Start();
+            return server;
+        }
+
         protected void Tick() => Call("Heartbeat_Tick", null, EventArgs.Empty);
 
         // Adds a grid row and ends its edit, as a user ticking Enable does.

@@ -13,13 +13,9 @@ namespace ARK_Cross_Ark_Chat.Tests
         [Fact]
         public void PlayerChatReachesOnlyTheOtherServers()
         {
-            using (RconServer island = new RconServer(0, "pwTheIsland"), ragnarok = new RconServer(0, "pwRagnarok"))
+            ConcurrentQueue<string> received = new ConcurrentQueue<string>();
+            using (RconServer island = StartRcon("TheIsland", received), ragnarok = StartRcon("Ragnarok", received))
             {
-                ConcurrentQueue<string> received = new ConcurrentQueue<string>();
-                island.CommandReceived += c => received.Enqueue("TheIsland got " + c);
-                ragnarok.CommandReceived += c => received.Enqueue("Ragnarok got " + c);
-                island.Start();
-                ragnarok.Start();
                 string islandDir = MakeServer("TheIsland", island.Port), ragnarokDir = MakeServer("Ragnarok", ragnarok.Port);
                 Start();
                 AddRow("TheIsland", islandDir, true);
