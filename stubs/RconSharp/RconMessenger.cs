@@ -16,20 +16,15 @@ namespace RconSharp
         private const int TimeoutMilliseconds = 10000;
 
         private IPEndPoint endpoint;
-        private string password;
         private RCON rcon;
 
         public RconMessenger(INetworkSocket socket)
         {
-            if (socket == null)
-                throw new ArgumentNullException(nameof(socket));
         }
 
         // Only records the server; AuthenticateAsync opens the connection.
         public async Task<bool> ConnectAsync(string host, int port)
         {
-            if (port <= IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
-                throw new ArgumentOutOfRangeException(nameof(port));
             // CoreRCON only opens IPv4 sockets.
             if (!IPAddress.TryParse(host, out IPAddress address))
                 address = (await Dns.GetHostAddressesAsync(host)).First(a => a.AddressFamily == AddressFamily.InterNetwork);
@@ -44,8 +39,7 @@ namespace RconSharp
             if (endpoint == null)
                 throw new InvalidOperationException("Call ConnectAsync first.");
             Close();
-            this.password = password ?? "";
-            rcon = new RCON(endpoint, this.password);
+            rcon = new RCON(endpoint, password ?? "");
             try
             {
                 await WithTimeout(rcon.ConnectAsync());
@@ -65,8 +59,8 @@ namespace RconSharp
 
         public async Task<string> ExecuteCommandAsync(string command)
         {
-            if (rcon == null && (password == null || !await AuthenticateAsync(password)))
-                throw new InvalidOperationException("Not logged in.");
+            if (rcon == null)
+                throw new InvalidOperationException("Call AuthenticateAsync first.");
             try
             {
                 Task<string> reply = rcon.SendCommandAsync(command);
