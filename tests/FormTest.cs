@@ -39,8 +39,14 @@ namespace ARK_Cross_Ark_Chat.Tests
         protected FormTest()
         {
             Settings.Default.Reset();
-            Settings.Default["UpdateUrl"] = $"http://127.0.0.1:{HttpPort}/cross-chat";
+            PointAtUpdateServer();
             while (Posts.TryDequeue(out _)) { }
+        }
+
+        // UpdateUrl is application-scoped, so each Reset or Reload brings back the placeholder host.
+        protected static void PointAtUpdateServer()
+        {
+            Settings.Default["UpdateUrl"] = $"http://127.0.0.1:{HttpPort}/cross-chat";
         }
 
         public virtual void Dispose()

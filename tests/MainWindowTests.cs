@@ -81,7 +81,7 @@ namespace ARK_Cross_Ark_Chat.Tests
             Form.Close();
             Form.Dispose();
             Settings.Default.Reload();
-            Settings.Default["UpdateUrl"] = $"http://127.0.0.1:{HttpPort}/cross-chat";
+            PointAtUpdateServer();
             Start();
         }
 
