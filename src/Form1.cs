@@ -1542,7 +1542,7 @@ namespace ARK_Cross_Ark_Chat
             // Group 1 holds everything after the bracketed file timestamp and line counter; a line
             // that does not match returns an empty string, and BroadcastMessageToOtherMaps then
             // drops it.
-            Regex rx = new Regex(@"^\[\d{4}\.\d{2}\.\d{2}-\d{2}\.\d{2}\.\d{2}:\d{3}\]\[\d+\](\d{4}\.\d{2}\.\d{2}_\d{2}\.\d{2}\.\d{2}:\s+[^:]+:\s.+$)");
+            Regex rx = new Regex(@"^\[\d{4}\.\d{2}\.\d{2}-\d{2}\.\d{2}\.\d{2}:\d{3}\]\[...\](\d{4}\.\d{2}\.\d{2}_\d{2}\.\d{2}\.\d{2}:\s+[^:]+:\s.+$)");
             Match match = rx.Match(line);
 
             if (match.Success)

@@ -21,19 +21,20 @@ namespace ARK_Cross_Ark_Chat.Tests
                 AddRow("TheIsland", islandDir, true);
                 AddRow("Ragnarok", ragnarokDir, true);
 
-                File.AppendAllLines(LogPath(islandDir), new[] { Line("Alice (Ally): hello all") });
+                // The game pads the line counter with spaces while it is under 100.
+                File.AppendAllLines(LogPath(islandDir), new[] { Line("Alice (Ally): hello all"), Line("Alice (Ally): padded").Replace("[123]", "[ 42]") });
                 Tick();
-                Assert.True(Pump(() => received.Count > 0));
+                Assert.True(Pump(() => received.Count > 1));
                 Pump();
-                Assert.Equal(new[] { "Ragnarok got ServerChat [TheIsland] Alice (Ally): hello all" }, received);
+                Assert.Equal(new[] { "Ragnarok got ServerChat [TheIsland] Alice (Ally): hello all", "Ragnarok got ServerChat [TheIsland] Alice (Ally): padded" }, received.OrderBy(r => r));
 
                 // With "/all" required, only the line holding "/all " is relayed.
                 Settings.Default.SRequireSlashAll = true;
                 File.AppendAllLines(LogPath(ragnarokDir), new[] { Line("Bob (Bobby): just here"), Line("Bob (Bobby): /all everyone") });
                 Tick();
-                Assert.True(Pump(() => received.Count > 1));
+                Assert.True(Pump(() => received.Count > 2));
                 Pump();
-                Assert.Equal("TheIsland got ServerChat [Ragnarok] Bob (Bobby): /all everyone", Assert.Single(received.Skip(1)));
+                Assert.Equal("TheIsland got ServerChat [Ragnarok] Bob (Bobby): /all everyone", Assert.Single(received.Skip(2)));
             }
         }
 
