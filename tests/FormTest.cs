@@ -26,6 +26,8 @@ namespace ARK_Cross_Ark_Chat.Tests
         public static readonly ConcurrentQueue<string> Posts = new ConcurrentQueue<string>();
         static readonly HttpListener Http = new HttpListener();
         protected Form1 Form;
+        readonly System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer { Interval = 1000 };
+        readonly System.Collections.Generic.List<string> unanswered = new System.Collections.Generic.List<string>();
 
         static FormTest()
         {
@@ -41,6 +43,21 @@ namespace ARK_Cross_Ark_Chat.Tests
             Settings.Default.Reset();
             PointAtUpdateServer();
             while (Posts.TryDequeue(out _)) { }
+
+            // A dialog that stays open for five seconds was not expected: it is closed, newest
+            // first, so the test ends, and Dispose fails the test.
+            int ticks = 0;
+            guard.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => !(f is Form1) && f.Visible);
+                ticks = dialog == null ? 0 : ticks + 1;
+                if (ticks > 5)
+                {
+                    unanswered.Add(dialog.GetType().Name + " \"" + dialog.Text + "\"");
+                    dialog.Close();
+                }
+            };
+            guard.Start();
         }
 
         // UpdateUrl is application-scoped, so each Reset or Reload brings back the placeholder host.
@@ -53,6 +70,8 @@ namespace ARK_Cross_Ark_Chat.Tests
         {
             foreach (Form open in Application.OpenForms.Cast<Form>().ToArray()) { open.Dispose(); }
             Form?.Dispose();
+            guard.Dispose();
+            Assert.Empty(unanswered);
         }
 
         // Webhook posts are kept as "id content"; any GET is a file under stubs/updates.

@@ -15,10 +15,13 @@ namespace ARK_Cross_Ark_Chat.Tests
     {
         ToolStripMenuItem Menu(string name) => Get<ToolStripMenuItem>(name);
 
-        // Types a path into Mono's file dialog and clicks its Save or Open button.
+        // Types a path into Mono's file dialog and clicks its Save or Open button. Mono opens the
+        // dialog in the LastFolder kept in ~/.mono/mwf_config, or in ~/Desktop when that folder is
+        // gone, and refuses a folder that does not exist; an existing InitialDirectory comes first.
         void AnswerFileDialog(string dialogField, string path)
         {
             FileDialog dialog = Get<FileDialog>(dialogField);
+            dialog.InitialDirectory = Path.GetDirectoryName(path);
             AnswerDialogs(d =>
             {
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = path;
