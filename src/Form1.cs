@@ -1148,7 +1148,7 @@ namespace ARK_Cross_Ark_Chat
                 var result = regex.Match(messageContent);
                 if(result.Success)
                 {
-                    messageContent = NormalizeString(message.Author.GlobalName) + " (" + NormalizeString(message.Author.Username) + "): " + NormalizeString(message.Content.Substring(result.Groups[0].Value.Length + 1));
+                    messageContent = NormalizeString(message.Author.GlobalName) + " (" + NormalizeString(message.Author.Username) + "): " + NormalizeString(message.Content.Substring(Math.Min(result.Groups[0].Value.Length + 1, message.Content.Length)));
                 }
 
                 SendMessageToServers(messageContent, gameServer, false);
@@ -1171,7 +1171,7 @@ namespace ARK_Cross_Ark_Chat
                             return;
                         }
                         string test1 = test[1];
-                        if (test1[0] == ' ') { test1 = test1.Substring(1); }
+                        if (test1.StartsWith(" ")) { test1 = test1.Substring(1); }
                         foreach(GameServer server in EnabledServers)
                         {
                             string mapname = server.MapName;
@@ -1320,7 +1320,19 @@ namespace ARK_Cross_Ark_Chat
             WebClient client = new WebClient();
             string this_version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
-            using (Stream stream = client.OpenRead(url_main_version_number))
+            Stream stream;
+            try
+            {
+                stream = client.OpenRead(url_main_version_number);
+            }
+            catch (WebException xcpt)
+            {
+                // An unreachable update host is logged and counts as a match, so no update is
+                // offered and start-up goes on to load the settings.
+                ExceptionCaught(xcpt, true);
+                return true;
+            }
+            using (stream)
             using (StreamReader reader = new StreamReader(stream))
             {
                 string main_version;
@@ -1401,11 +1413,12 @@ namespace ARK_Cross_Ark_Chat
                 return;
             }
 
-            // Unlike LastUpdatedFileInDirectory, this takes the newest file of any name in the log
-            // folder, not only ServerGame logs.
+            // As in LastUpdatedFileInDirectory, only ServerGame logs count, so the file polled is the
+            // one whose lines were preloaded.
             var newestFile = d.GetFiles()
+                .Where(f => f.Name.Contains("ServerGame"))
                 .OrderByDescending(f => f.LastWriteTime)
-                .First();
+                .FirstOrDefault();
             if (newestFile == null) { return; }
 
             CheckForNewLines(newestFile.FullName, server);

@@ -40,7 +40,7 @@ namespace ARK_Cross_Ark_Chat.Tests
         }
 
         [Fact]
-        public void SameVersionOnTheUpdateServerLoadsSettingsWithoutPrompt()
+        public void UpdateCheckLoadsSettingsWithoutPrompt()
         {
             Settings.Default.SavedServerTable = new System.Collections.Specialized.StringCollection { "TheIsland;/srv/island;false" };
             Form prompt = null;
@@ -50,6 +50,13 @@ namespace ARK_Cross_Ark_Chat.Tests
             }
             Assert.Null(prompt);
             Assert.Contains("Online version: 1.0.0.0", LogText);
+            Assert.Equal("/srv/island", Grid.Rows[0].Cells[1].Value);
+
+            // An unreachable update host still lets the saved servers load, so closing keeps them.
+            Form.Close();
+            Form.Dispose();
+            Settings.Default["UpdateUrl"] = $"http://127.0.0.1:{FreePort()}/cross-chat";
+            Start();
             Assert.Equal("/srv/island", Grid.Rows[0].Cells[1].Value);
         }
 
@@ -262,10 +269,12 @@ namespace ARK_Cross_Ark_Chat.Tests
             ((StreamWriter)writer.GetValue(null))?.Dispose();
             writer.SetValue(null, null);
             Start();
+            // The file is named by the second of the start, which an earlier test's start may share.
+            string path = Get<string>("LogLocation");
+            File.Delete(path);
             Enabled.Add(new GameServer { MapName = "Broken" });
             Call("Heartbeat_Tick", null, EventArgs.Empty);
             Call("Heartbeat_Tick", null, EventArgs.Empty);
-            string path = Get<string>("LogLocation");
             Assert.StartsWith("XCPT ", Path.GetFileName(path));
             string[] entries = null;
             Assert.True(Pump(() => (entries = ReadShared(path).Split('\n').Where(l => l.StartsWith("[20")).ToArray()).Length == 2));

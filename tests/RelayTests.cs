@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,10 @@ namespace ARK_Cross_Ark_Chat.Tests
 
                 // The game pads the line counter with spaces while it is under 100.
                 File.AppendAllLines(LogPath(islandDir), new[] { Line("Alice (Ally): hello all"), Line("Alice (Ally): padded").Replace("[123]", "[ 42]") });
+                // A log of another name written later is not the game log and is not polled.
+                string other = Path.Combine(Path.GetDirectoryName(LogPath(islandDir)), "ShooterGame.log");
+                File.WriteAllLines(other, new[] { Line("Eve (Eve): not from the game log") });
+                File.SetLastWriteTime(other, DateTime.Now.AddMinutes(1));
                 Tick();
                 Assert.True(Pump(() => received.Count > 1));
                 Pump();
