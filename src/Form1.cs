@@ -1413,12 +1413,9 @@ namespace ARK_Cross_Ark_Chat
                 return;
             }
 
-            // As in LastUpdatedFileInDirectory, only ServerGame logs count, so the file polled is the
-            // one whose lines were preloaded.
-            var newestFile = d.GetFiles()
-                .Where(f => f.Name.Contains("ServerGame"))
-                .OrderByDescending(f => f.LastWriteTime)
-                .FirstOrDefault();
+            // Only ServerGame logs count, as when the server was enabled, so the newest game log is
+            // polled.
+            var newestFile = LastUpdatedFileInDirectory(d);
             if (newestFile == null) { return; }
 
             CheckForNewLines(newestFile.FullName, server);
