@@ -1165,21 +1165,21 @@ namespace ARK_Cross_Ark_Chat
                     {
                         // An admin command is expected as "<@bot> MapTag command"; the text after
                         // the first '>' is matched by map tag, ignoring case.
-                        string[] test = message.Content.Split('>');
-                        if(test.Length < 2)
+                        string[] parts = message.Content.Split('>');
+                        if(parts.Length < 2)
                         {
                             return;
                         }
-                        string test1 = test[1];
-                        if (test1.StartsWith(" ")) { test1 = test1.Substring(1); }
+                        string command = parts[1];
+                        if (command.StartsWith(" ")) { command = command.Substring(1); }
                         foreach(GameServer server in EnabledServers)
                         {
                             string mapname = server.MapName;
-                            if (test1.ToLower().StartsWith(mapname.ToLower()))
+                            if (command.ToLower().StartsWith(mapname.ToLower()))
                             {
                                 // content keeps its leading space, which is why the whitelist
                                 // keywords below start with a space.
-                                string content = test1.Substring(mapname.Length);
+                                string content = command.Substring(mapname.Length);
                                 LogTextToTextBox(content);
 
                                 string whitelistAdd = " whitelistadd ";
@@ -1531,18 +1531,18 @@ namespace ARK_Cross_Ark_Chat
                 {
                     // The origin map tag is added in front so receivers see "[Map] Player
                     // (Character): message"; the origin server itself is skipped.
-                    string prefix = "[" + origin.MapName + "] ";
+                    string relayedMessage = "[" + origin.MapName + "] ";
                     // Messages that come from Discord are already reduced to "name (user): text"
                     // and carry no log timestamps, so only game lines go through NormalizeMessage.
                     if (origin.MapName != "Discord")
                     {
-                        prefix += NormalizeMessage(message);
+                        relayedMessage += NormalizeMessage(message);
                     }
                     else
                     {
-                        prefix += message;
+                        relayedMessage += message;
                     }
-                    BroadcastMessageToOtherMaps(prefix, target, bAdminCommand);
+                    BroadcastMessageToOtherMaps(relayedMessage, target, bAdminCommand);
                 }
             }
         }
@@ -1602,8 +1602,8 @@ namespace ARK_Cross_Ark_Chat
                 await messenger.ConnectAsync(target.IP.ToString(), target.RCONPort);
                 // A fresh RCON connection is opened and authenticated for every message; if
                 // authentication fails, the command is dropped without any log line.
-                bool bisAuthed = await messenger.AuthenticateAsync(target.AdminPassword);
-                if (bisAuthed)
+                bool bIsAuthed = await messenger.AuthenticateAsync(target.AdminPassword);
+                if (bIsAuthed)
                 {
                     var response = await messenger.ExecuteCommandAsync(message);
                     LogTextToTextBox(target.IP + ":" + target.RCONPort + " <<<< " + message);
