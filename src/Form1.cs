@@ -1706,36 +1706,36 @@ namespace ARK_Cross_Ark_Chat
                 return MessageType.None;
             }
 
-            if (regexAdminCommand.Match(message) is Match match1 && match1.Success)
+            if (regexAdminCommand.IsMatch(message))
             {
                 return MessageType.Admin;
             }
 
-            if (regexServer1.Match(message) is Match match2 && match2.Success || 
-                regexServer2.Match(message) is Match match3 && match3.Success || 
-                regexServer3.Match(message) is Match match4 && match4.Success || 
-                regexServer4.Match(message) is Match match5 && match5.Success || 
-                regexServer5.Match(message) is Match match6 && match6.Success)
+            if (regexServer1.IsMatch(message) || 
+                regexServer2.IsMatch(message) || 
+                regexServer3.IsMatch(message) || 
+                regexServer4.IsMatch(message) || 
+                regexServer5.IsMatch(message))
             {
                 return MessageType.Server;
             }
 
-            if (regexTribe1.Match(message) is Match matchTribe1 && matchTribe1.Success ||
-                regexTribe2.Match(message) is Match matchTribe2 && matchTribe2.Success ||
-                regexTribe3.Match(message) is Match matchTribe3 && matchTribe3.Success ||
-                regexTribe4.Match(message) is Match matchTribe4 && matchTribe4.Success ||
-                regexTribe5.Match(message) is Match matchTribe5 && matchTribe5.Success ||
-                regexTribe6.Match(message) is Match matchTribe6 && matchTribe6.Success ||
-                regexTribe7.Match(message) is Match matchTribe7 && matchTribe7.Success ||
-                regexTribe8.Match(message) is Match matchTribe8 && matchTribe8.Success ||
-                regexTribe9.Match(message) is Match matchTribe9 && matchTribe9.Success ||
-                regexTribe10.Match(message) is Match matchTribe10 && matchTribe10.Success ||
-                regexTribe11.Match(message) is Match matchTribe11 && matchTribe11.Success)
+            if (regexTribe1.IsMatch(message) ||
+                regexTribe2.IsMatch(message) ||
+                regexTribe3.IsMatch(message) ||
+                regexTribe4.IsMatch(message) ||
+                regexTribe5.IsMatch(message) ||
+                regexTribe6.IsMatch(message) ||
+                regexTribe7.IsMatch(message) ||
+                regexTribe8.IsMatch(message) ||
+                regexTribe9.IsMatch(message) ||
+                regexTribe10.IsMatch(message) ||
+                regexTribe11.IsMatch(message))
             {
                 return MessageType.Tribe;
             }
 
-            if (regexPlayer1.Match(message) is Match matchPlayer1 && matchPlayer1.Success)
+            if (regexPlayer1.IsMatch(message))
             {
                 return MessageType.Player;
             }
